@@ -46,7 +46,7 @@ namespace Lantenix.Common.Ioc.SimpleInjector
 
         public IScopedRegister WithStrategy(Type to, Func<IIocContainer, Type, object> strategy)
         {
-            return _.With(() => { _kernel.Register(_toRedirect, () => strategy(_container, typeof(object))); });
+            return _.With(() => { _kernel.Register(_toRedirect, () => strategy(_container, to)); });
         }
 
         public IScopedRegister WithStrategy(Func<IIocContainer, object> strategy)

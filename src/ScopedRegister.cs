@@ -44,7 +44,9 @@ namespace Lantenix.Common.Ioc.SimpleInjector
 
         public IIocContainer Verify()
         {
-            _kernel.Verify(VerificationOption.VerifyOnly);
+            // The owning container ends registration as its own Verify does: it attaches its
+            // unregistered-type handlers, then verifies.
+            ((IScopedRegister)_container).Verify();
 
             return _resultingContainer;
         }

@@ -1,14 +1,13 @@
 /*
  * Fallback for unregistered IEnumerable<>, IReadOnlyCollection<> and IList<> requests: it
- * registers a transient producer yielding either the one registered instance of the item type or
- * nothing.
+ * registers a transient producer yielding an array of the item type that holds either the one
+ * registered instance of that type or nothing.
  */
 namespace Lantenix.Common.Ioc.SimpleInjector
 {
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using System.Reflection;
     using global::SimpleInjector;
 
     public class TryEnumerableTypeHandler
@@ -20,14 +19,6 @@ namespace Lantenix.Common.Ioc.SimpleInjector
             typeof(IReadOnlyCollection<>),
             typeof(IList<>)
         };
-
-        /// <summary>
-        /// Enumerable has a single public static method named Cast, so Single finds it; it is made
-        /// generic per item type below.
-        /// </summary>
-        private static readonly MethodInfo CastMethod = typeof(Enumerable)
-            .GetMethods(BindingFlags.Static | BindingFlags.Public)
-            .Single(info => info.Name == nameof(Enumerable.Cast));
 
         public void Handle(UnregisteredTypeEventArgs args, Container container)
         {
@@ -46,9 +37,11 @@ namespace Lantenix.Common.Ioc.SimpleInjector
             var castSource = IsTheTypeRegistered(container, listItemType) ? 
                 new[] { container.GetInstance(listItemType) } : 
                 Array.Empty<object>();
-            var items = CastMethod.MakeGenericMethod(listItemType).Invoke(null, new object[] {castSource});
+            // An array of the item type serves IEnumerable<>, IReadOnlyCollection<> and IList<> alike.
+            var items = Array.CreateInstance(listItemType, castSource.Length);
+            castSource.CopyTo(items, 0);
 
-            // The producer returns the same captured sequence object on every resolution.
+            // The producer returns the same captured array on every resolution.
             args.Register(Lifestyle.Transient.CreateRegistration(args.UnregisteredServiceType, () => items, container));
         }
 
