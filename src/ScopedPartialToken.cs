@@ -1,9 +1,10 @@
 /*
  * Registers a runtime-known service type so that every resolve goes through the scope's GetOrAdd
- * cache, keyed by a type. The container builds an instance only when the scope lacks one for that
- * key. Instances come from transient producers or container lookups, wrapped first by
- * CreateInstance and then by CreateViaScope. Open generic targets are served by subscribing an
- * OpenGenericUnregisteredTypeHandler that keys the cache by each closed service type.
+ * cache, keyed by a type, or by its producer for a collection element. The container builds an
+ * instance only when the scope lacks one for that key. Instances come from transient producers or
+ * container lookups, wrapped first by CreateInstance and then by CreateViaScope. Open generic
+ * targets are served by subscribing an OpenGenericUnregisteredTypeHandler that keys the cache by
+ * each closed service type.
  */
 using System;
 using System.Linq;
@@ -73,12 +74,12 @@ namespace Lantenix.Common.Ioc.SimpleInjector
                     _toRedirect,
                     strategies.Select(strategy =>
                     {
-                        // Each strategy gets its own producer, and the scope key for every element
-                        // is _toRedirect.
+                        // Each strategy gets its own producer, which is also the element's scope
+                        // key, so every element keeps its own instance.
                         var producer =
                             Lifestyle.Transient.CreateProducer(() => strategy(_container), _kernel);
                         return Lifestyle.Transient.CreateRegistration(_toRedirect,
-                            CreateViaScope(_toRedirect, CreateInstance(producer)), _kernel);
+                            CreateViaScope(producer, CreateInstance(producer)), _kernel);
                     }));
             });
         }
@@ -132,9 +133,9 @@ namespace Lantenix.Common.Ioc.SimpleInjector
         }
 
 
-        private Func<object> CreateViaScope(Type type, Func<object> createInstance)
+        private Func<object> CreateViaScope(object key, Func<object> createInstance)
         {
-            return () => _scope.GetOrAdd(type, createInstance);
+            return () => _scope.GetOrAdd(key, createInstance);
         }
     }
 }

@@ -43,14 +43,15 @@ namespace Lantenix.Common.Ioc.SimpleInjector
         private Lifestyle GetLifestyle()
         {
             // SingletonScope and TransientScope map to the built-in lifestyles. Any other scope
-            // gets a custom lifestyle whose instances are cached in that scope under _type, so the
-            // container's factory runs only when the scope has none.
+            // gets a custom lifestyle whose instances are cached in that scope under the factory
+            // of their own registration (one per closed generic type or collection element), so
+            // the container's factory runs only when the scope has none.
             return _scope switch
             {
                 SingletonScope _ => Lifestyle.Singleton,
                 TransientScope _ => Lifestyle.Transient,
                 _ => Lifestyle.CreateCustom("objectscope",
-                    instanceFactory => delegate { return _scope.GetOrAdd(_type, instanceFactory.Invoke); })
+                    instanceFactory => delegate { return _scope.GetOrAdd(instanceFactory, instanceFactory.Invoke); })
             };
         }
 

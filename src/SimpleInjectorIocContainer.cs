@@ -21,9 +21,12 @@ namespace Lantenix.Common.Ioc.SimpleInjector
         private readonly Container _container;
 
         /// <summary>
-        /// Finalization flag: 0 until the first finalization starts, then 1 for good.
+        /// Finalization flag: 0 until the first finalization starts, -1 while it runs, then 1 for
+        /// good.
         /// </summary>
         private int _finalized;
+
+        private readonly object _finalizationLock = new object();
 
         public SimpleInjectorIocContainer(IUnregisterTypeHandler unregisterTypeHandler)
         {
@@ -80,19 +83,31 @@ namespace Lantenix.Common.Ioc.SimpleInjector
 
         public void EnsureFinalisation()
         {
-            // Cheap early exit once finalized; the Interlocked.Exchange below decides which single
-            // caller runs finalization when several threads arrive while the flag is still 0.
-            if (_finalized == 1)
+            // Cheap early exit once finalized; the lock lets a single caller run finalization and
+            // makes other threads wait until it has ended, while a call made from within the
+            // finalization itself returns at once.
+            if (Volatile.Read(ref _finalized) == 1)
             {
                 return;
             }
 
-            if (Interlocked.Exchange(ref _finalized, 1) == 1)
+            lock (_finalizationLock)
             {
-                return;
+                if (_finalized != 0)
+                {
+                    return;
+                }
+
+                _finalized = -1;
+                try
+                {
+                    FinalizeRegistration();
+                }
+                finally
+                {
+                    Volatile.Write(ref _finalized, 1);
+                }
             }
-            
-            FinalizeRegistration();
         }
 
         private void FinalizeRegistration()

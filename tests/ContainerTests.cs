@@ -22,8 +22,8 @@ namespace Lantenix.Common.Ioc.SimpleInjector.Tests
 
     public class RecordingScope : IScope
     {
-        public List<object> Made { get; } = new List<object>();
-        public object GetOrAdd(Type type, Func<object> create) { var made = create(); Made.Add(made); return made; }
+        public Dictionary<object, object> Made { get; } = new Dictionary<object, object>();
+        public object GetOrAdd(object key, Func<object> create) => Made.TryGetValue(key, out var made) ? made : Made[key] = create();
         public T GetOrAdd<T>(Func<T> create) => (T)GetOrAdd(typeof(T), () => create());
     }
 
@@ -73,6 +73,7 @@ namespace Lantenix.Common.Ioc.SimpleInjector.Tests
             var scoped = container.WithinScope(new SingletonScope());
             scoped.Register<IFoo>().RedirectTo<Foo>();
             scoped.Register().Redirect(typeof(IGen<>)).To(typeof(Gen<>));
+            scoped.Register().Redirect(typeof(IFoo)).ToACollection(c => new Foo(), c => new OtherFoo());
             container.WithinScope(new TransientScope()).Register<Holder>().AsRoot();
             var resolved = scoped.Verify();
 
@@ -80,6 +81,7 @@ namespace Lantenix.Common.Ioc.SimpleInjector.Tests
             Assert.NotSame(resolved.Get<Holder>(), resolved.Get<Holder>());
             Assert.IsType<Gen<int>>(resolved.Get<IGen<int>>());
             Assert.Empty(resolved.Get<IEnumerable<IBar>>());
+            Assert.Equal(new[] { typeof(Foo), typeof(OtherFoo) }, resolved.Get<IEnumerable<IFoo>>().Select(x => x.GetType()));
         }
 
         [Fact]
@@ -113,12 +115,17 @@ namespace Lantenix.Common.Ioc.SimpleInjector.Tests
             register.Register().Redirect(typeof(IBar)).To(typeof(Bar));
             register.WithinScope(new SingletonScope()).Register<IOnlyOnce>().WithStrategy(c => new OnlyOnce());
             register.WithinScope(ownScope).Register().Redirect(typeof(Holder)).AsRoot();
+            register.WithinScope(ownScope).Register().Redirect(typeof(IGen<>)).To(typeof(Gen<>));
+            register.WithinScope(ownScope).Register().Redirect(typeof(IFoo)).ToACollection(c => new Foo(), c => new OtherFoo());
             var container = register.Verify();
 
             Assert.IsType<Foo>(container.Get<IFoo>());
             Assert.NotSame(container.Get<IBar>(), container.Get<IBar>());
             Assert.Same(container.Get<IOnlyOnce>(), container.Get<IOnlyOnce>());
-            Assert.Contains(container.Get<Holder>(), ownScope.Made);
+            Assert.Contains(container.Get<Holder>(), ownScope.Made.Values);
+            Assert.IsType<Gen<int>>(container.Get<IGen<int>>());
+            Assert.IsType<Gen<string>>(container.Get<IGen<string>>());
+            Assert.Equal(new[] { typeof(Foo), typeof(OtherFoo) }, container.Get<IEnumerable<IFoo>>().Select(x => x.GetType()));
         }
 
         [Fact]

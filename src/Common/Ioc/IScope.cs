@@ -9,14 +9,14 @@ namespace Lantenix.Common.Ioc
 {
     public interface IScope
     {
-        object GetOrAdd(Type type, Func<object> create);
+        object GetOrAdd(object key, Func<object> create);
 
         T GetOrAdd<T>(Func<T> create);
     }
 
     public class TransientScope : IScope
     {
-        public object GetOrAdd(Type type, Func<object> create)
+        public object GetOrAdd(object key, Func<object> create)
         {
             return create();
         }
@@ -29,11 +29,11 @@ namespace Lantenix.Common.Ioc
 
     public class SingletonScope : IScope
     {
-        private readonly ConcurrentDictionary<Type, object> _instances = new ConcurrentDictionary<Type, object>();
+        private readonly ConcurrentDictionary<object, object> _instances = new ConcurrentDictionary<object, object>();
 
-        public object GetOrAdd(Type type, Func<object> create)
+        public object GetOrAdd(object key, Func<object> create)
         {
-            return _instances.GetOrAdd(type, _ => create());
+            return _instances.GetOrAdd(key, _ => create());
         }
 
         public T GetOrAdd<T>(Func<T> create)
