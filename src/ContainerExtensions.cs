@@ -3,7 +3,6 @@
  * types nobody registered, lets later registrations replace earlier ones, and wraps the container
  * as an IRegister whose resolving side uses the same container.
  */
-using System.Linq;
 using Lantenix.Common.ExtensionMethods;
 using SimpleInjector;
 
@@ -35,8 +34,6 @@ namespace Lantenix.Common.Ioc.SimpleInjector
                         new GetImplementationsInLoadedTypes()
                             .Pipe(x => new UnregisteredTypeResolverAbstractieWithSingleImplementation(x))
                     }
-                    .Pipe(x => x.Select(y => y))
-                    .Pipe(x => x)
                     .Pipe(x => new UnregisterTypeHandler(x))
                     .Pipe(x => (IUnregisterTypeHandler)x)
                     .Combine(container)
@@ -53,8 +50,8 @@ namespace Lantenix.Common.Ioc.SimpleInjector
         /// handler always gets the container it was paired with.
         /// </summary>
         public static void AddUnregisteredTypeHandler(
-            (IUnregisterTypeHandler register, Container container) args) =>
+            (IUnregisterTypeHandler handler, Container container) args) =>
             args.container.ResolveUnregisteredType +=
-                (sender, x) => args.register.Handle(x, args.container);
+                (sender, x) => args.handler.Handle(x, args.container);
     }
 }
