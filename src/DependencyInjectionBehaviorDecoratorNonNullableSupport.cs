@@ -18,9 +18,9 @@ namespace Lantenix.Common.Ioc.SimpleInjector
     public class DependencyInjectionBehaviorDecoratorNonNullableSupport : IDependencyInjectionBehavior
     {
         private readonly IDependencyInjectionBehavior _toDecorate;
-        private readonly _<global::SimpleInjector.Container> _container;
+        private readonly _<Container> _container;
 
-        public DependencyInjectionBehaviorDecoratorNonNullableSupport(_<IDependencyInjectionBehavior> toDecorate, _<global::SimpleInjector.Container> container)
+        public DependencyInjectionBehaviorDecoratorNonNullableSupport(_<IDependencyInjectionBehavior> toDecorate, _<Container> container)
         {
             _container = container;
             _toDecorate = toDecorate.__;
@@ -32,10 +32,10 @@ namespace Lantenix.Common.Ioc.SimpleInjector
             // has none.
             var selectedConstructor = consumer.Target.TargetType.GetConstructors().First(info => info.GetParameters().Any());
 
-            var array = selectedConstructor.GetParameters().Select(parameterInfo => new InjectionConsumerInfo(parameterInfo)).ToArray()
+            var arguments = selectedConstructor.GetParameters().Select(parameterInfo => new InjectionConsumerInfo(parameterInfo))
                 .Select(injectionConsumerInfo => _toDecorate.GetInstanceProducer(injectionConsumerInfo, false)?.BuildExpression()).ToArray();
 
-            return Expression.New(selectedConstructor, array);
+            return Expression.New(selectedConstructor, arguments);
         }
 
         public InstanceProducer GetInstanceProducer(InjectionConsumerInfo consumer, bool throwOnFailure)
@@ -47,9 +47,6 @@ namespace Lantenix.Common.Ioc.SimpleInjector
             if (!targetType.IsGenericType
                 || targetType.GetGenericTypeDefinition() != typeof(_<>)) 
                 return _toDecorate.GetInstanceProducer(consumer, throwOnFailure);
-
-            targetType.GetConstructors().First(info => info.GetParameters().Any()).GetParameters()
-                .Select(parameterInfo => new InjectionConsumerInfo(parameterInfo)).First();
 
             return InstanceProducer.FromExpression(targetType,
                 BuildExpression(consumer),
