@@ -32,8 +32,8 @@ namespace Lantenix.Common.Ioc.SimpleInjector
         {
             // Each typed strategy becomes one that returns object; ToArray fixes the list before
             // it is forwarded.
-            return _scopedPartialToken.ToACollection(strategies.Select(func =>
-                new Func<IIocContainer, object>(container => func(container)))
+            return _scopedPartialToken.ToACollection(strategies.Select(strategy =>
+                new Func<IIocContainer, object>(container => strategy(container)))
                 .ToArray());
         }
 

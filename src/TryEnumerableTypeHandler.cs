@@ -32,14 +32,14 @@ namespace Lantenix.Common.Ioc.SimpleInjector
                 return;
 
             var listItemType = args.UnregisteredServiceType.GetGenericArguments().First();
-            // Example: for IEnumerable<IFoo> with IFoo registered, castSource holds one IFoo,
+            // Example: for IEnumerable<IFoo> with IFoo registered, instances holds one IFoo,
             // resolved now while the handler runs; otherwise it is empty.
-            var castSource = IsTheTypeRegistered(container, listItemType) ? 
+            var instances = IsTheTypeRegistered(container, listItemType) ? 
                 new[] { container.GetInstance(listItemType) } : 
                 Array.Empty<object>();
             // An array of the item type serves IEnumerable<>, IReadOnlyCollection<> and IList<> alike.
-            var items = Array.CreateInstance(listItemType, castSource.Length);
-            castSource.CopyTo(items, 0);
+            var items = Array.CreateInstance(listItemType, instances.Length);
+            instances.CopyTo(items, 0);
 
             // The producer returns the same captured array on every resolution.
             args.Register(Lifestyle.Transient.CreateRegistration(args.UnregisteredServiceType, () => items, container));

@@ -36,7 +36,7 @@ namespace Lantenix.Common.Ioc.SimpleInjector
             // resolve to a new Foo each time.
             var type = _unregisteredTypeResolvers
                 .Select(resolver => resolver.Resolve(args.UnregisteredServiceType))
-                .FirstOrDefault(func => func != null);
+                .FirstOrDefault(resolvedType => resolvedType != null);
 
             if (type == null || type.IsValueType)
             {
